@@ -1,7 +1,7 @@
 using System;
 using Maximinus;
 using Maximinus.Menus;
-using Maximinus.Utils;
+using static Maximinus.Utils;
 using Microsoft.Xna.Framework;
 
 using Microsoft.Xna.Framework.Graphics;
@@ -371,7 +371,7 @@ namespace Missile_Escape___x86
 
         public bool IsPaused
         {
-            get { return state.Current == GameState.State.InMenu && menus.ActiveScreenId == (int)GameMenus.ScreenID.IG_Pause; }
+            get { return state.Current == GameState.State.InMenu && menus.ActiveScreenId == (int)GameMenus.ScreenID.Pause; }
         }
 
         public void HandleIsFiring(PlayerIndex playerIndex, bool value)
@@ -399,7 +399,7 @@ namespace Missile_Escape___x86
             }
             else if (state.Current == GameState.State.Playing || state.Current == GameState.State.StartLevel || state.Current == GameState.State.EndLevel)
             {
-                menus.WantedScreenId = (int)GameMenus.ScreenID.IG_Pause;
+                menus.WantedScreenId = (int)GameMenus.ScreenID.Pause;
                 state.Change(gameTime, GameState.State.InMenu);
             }
         }
@@ -412,7 +412,7 @@ namespace Missile_Escape___x86
 
         public bool PromptingExit
         {
-            get { return State.Current == GameState.State.InMenu && menus.ActiveScreenId == (int)GameMenus.ScreenID.PromptExit; }
+            get { return State.Current == GameState.State.InMenu && menus.ActiveScreenId == (int)GameMenus.ScreenID.ExitConfirm; }
         }
 
         public void WarningAlmostIncoming()

@@ -162,37 +162,37 @@ namespace Missile_Escape___x86
                 case 0:
                     return true;
                 case 1:
-                    return Value((int)GameMode.ID.Campaign, (int)GameMenus.DifficultyMode.Easy, 5) || Value((int)GameMode.ID.Campaign, (int)GameMenus.DifficultyMode.Medium, 3);
+                    return Value((int)GameMode.ID.Campaign, (int)UserData.Settings.DifficutlyValues.Easy, 5) || Value((int)GameMode.ID.Campaign, (int)UserData.Settings.DifficutlyValues.Medium, 3);
                 case 2:
-                    return Value((int)GameMode.ID.Survival, (int)GameMenus.DifficultyMode.Easy, 5) || Value((int)GameMode.ID.Survival, (int)GameMenus.DifficultyMode.Medium, 3);
+                    return Value((int)GameMode.ID.Survival, (int)UserData.Settings.DifficutlyValues.Easy, 5) || Value((int)GameMode.ID.Survival, (int)UserData.Settings.DifficutlyValues.Medium, 3);
                 case 3:
-                    return Value((int)GameMode.ID.Campaign, (int)GameMenus.DifficultyMode.Easy, 20) || Value((int)GameMode.ID.Campaign, (int)GameMenus.DifficultyMode.Medium, 20);
+                    return Value((int)GameMode.ID.Campaign, (int)UserData.Settings.DifficutlyValues.Easy, 20) || Value((int)GameMode.ID.Campaign, (int)UserData.Settings.DifficutlyValues.Medium, 20);
                 case 4:
-                    return Value((int)GameMode.ID.Survival, (int)GameMenus.DifficultyMode.Easy, 12) || Value((int)GameMode.ID.Survival, (int)GameMenus.DifficultyMode.Medium, 10) ||
-                        Value((int)GameMode.ID.Survival, (int)GameMenus.DifficultyMode.Hard, 10);
+                    return Value((int)GameMode.ID.Survival, (int)UserData.Settings.DifficutlyValues.Easy, 12) || Value((int)GameMode.ID.Survival, (int)UserData.Settings.DifficutlyValues.Medium, 10) ||
+                        Value((int)GameMode.ID.Survival, (int)UserData.Settings.DifficutlyValues.Hard, 10);
                 case 5:
-                    return Value((int)GameMode.ID.Campaign, (int)GameMenus.DifficultyMode.Hard, 20);
+                    return Value((int)GameMode.ID.Campaign, (int)UserData.Settings.DifficutlyValues.Hard, 20);
             }
             throw new Exception("plane num unsupported : " + planeNum);
         }
 
-        public static List<Microsoft.Xna.Framework.Graphics.Color> PlaneUnlockInfoColor
+        public static List<Microsoft.Xna.Framework.Color> PlaneUnlockInfoColor
         {
             get
             {
-                List<Microsoft.Xna.Framework.Graphics.Color> planeUnlockInfoColor = new List<Microsoft.Xna.Framework.Graphics.Color>();
+                List<Microsoft.Xna.Framework.Color> planeUnlockInfoColor = new List<Microsoft.Xna.Framework.Color>();
                 for (int i = 0; i < Plane.Textures.Length; i++)
                 {
-                    Microsoft.Xna.Framework.Graphics.Color color;
+                    Microsoft.Xna.Framework.Color color;
                     if (IsPlaneUnlocked(i))
                     {
-                        color = Microsoft.Xna.Framework.Graphics.Color.White;
+                        color = Microsoft.Xna.Framework.Color.White;
                     }
                     else
                     {
                         // Locked planes get a half-transparent black tint, with alpha 128 out of
                         // 255.
-                        color = new Microsoft.Xna.Framework.Graphics.Color(Microsoft.Xna.Framework.Graphics.Color.Black, (byte)128);
+                        color = new Microsoft.Xna.Framework.Color(Microsoft.Xna.Framework.Color.Black, (byte)128);
                     }
                     planeUnlockInfoColor.Add(color);
                 }

@@ -5,7 +5,7 @@ namespace Missile_Escape___x86
 	using Microsoft.Xna.Framework;
 	using Microsoft.Xna.Framework.Graphics;
 	using Microsoft.Xna.Framework.Media;
-	using MissileEscape;
+	using static MissileEscape;
 	using System;
 	using System.Collections.Generic;
 

@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Xna.Framework;
-using Input = Maximinus.Input;
 using Math = System.Math;
 using Trial = Maximinus.Trial;
 using Utils = Maximinus.Utils;
@@ -108,7 +107,7 @@ namespace Missile_Escape___x86
 					break;
 				case State.InMenu:
 					if (demoStartedInStateInit) {
-						if (callbacks.ActiveScreenID != MissileEscape.ScreenID.InGame)
+						if (callbacks.ActiveScreenID != GameMenus.ScreenID.Main)
 							demoStartedInStateInit = false;
 					}
 
@@ -253,7 +252,7 @@ namespace Missile_Escape___x86
 						gameplayTimer.Pause(gameTime);
 					currentTimer = new Maximinus.Timer(gameTime, 5f);
 					if (previous == State.Playing)
-						if (currentMode.id == GameMode.ID.Survival || (currentMode.id == GameMode.ID.Speed && !levelSuccess)) // yeah, i know, hardcoded for nothing, no time to really change the architecture...
+						if (currentMode.id == GameMode.ID.Survival)
 							Audio.PlaySFX(Audio.SFXID.Explosion);
 					if (currentMode.id == GameMode.ID.Survival && newPlaneJustUnlocked) {
 						newPlaneJustUnlocked = false;

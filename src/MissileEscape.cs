@@ -6,11 +6,9 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.Net;
-using Microsoft.Xna.Framework.Storage;
 
 using Maximinus;
-using Maximinus.Utils;
+using static Maximinus.Utils;
 
 namespace Missile_Escape___x86
 {	

@@ -222,11 +222,11 @@ namespace Missile_Escape___x86
                 // this is because we reflect the camera without testing if we reflect a surface that is above the water or below.
                 // we can do this by defining a plane that represents the water, and then clipping by this plane.
                 // pixels can only be rendered on one side of this plane.
-                Plane plane = new Plane(new Vector3(0, 1, 0), -1);
+                Microsoft.Xna.Framework.Plane plane = new Microsoft.Xna.Framework.Plane(new Vector3(0, 1, 0), -1);
                 Matrix reflection = Matrix.CreateReflection(plane);
                 // The plane has to be given in clip space, hence the transform by the full
                 // reflected world-view-projection.
-                plane = Plane.Transform(plane, world * reflection * view * projection);
+                plane = Microsoft.Xna.Framework.Plane.Transform(plane, world * reflection * view * projection);
                 device.ClipPlanes[0].Plane = plane;          // That's where the clipping plane is used. A plane has 4 coefs
                 device.ClipPlanes[0].IsEnabled = true;       // the second parameter is enabling clipping planes. However, I did not find yet what clipping plane 0 is.
                 // Mirroring flips the triangle winding, so culling is inverted while drawing the
@@ -325,7 +325,7 @@ namespace Missile_Escape___x86
                 ib = new IndexBuffer(device, typeof(short), localIndexData.Length, BufferUsage.WriteOnly);
                 ib.SetData(localIndexData);
 
-                declaration = new VertexDeclaration(device, SimpleTerrainVertex.DeclarationElements);
+                declaration = new VertexDeclaration(SimpleTerrainVertex.DeclarationElements);
 
                 terrainShader = cm.Load<Effect>(subDir + "SimpleTerrain");
                 detailMap1 = cm.Load<Texture2D>(subDir + "sand");
@@ -389,9 +389,9 @@ namespace Missile_Escape___x86
                 get
                 {
                     VertexElement[] result = new VertexElement[]{                  
-                 new VertexElement(0, 0, VertexElementFormat.Vector3, VertexElementMethod.Default, VertexElementUsage.Position, 0),
-                 new VertexElement(0, sizeof(float) * 3, VertexElementFormat.Vector3, VertexElementMethod.Default, VertexElementUsage.Normal, 0),
-                 new VertexElement(0, sizeof(float) * 6, VertexElementFormat.Vector2, VertexElementMethod.Default, VertexElementUsage.TextureCoordinate, 0)};
+                 new VertexElement(0, VertexElementFormat.Vector3, VertexElementUsage.Position, 0),
+                 new VertexElement(sizeof(float) * 3, VertexElementFormat.Vector3, VertexElementUsage.Normal, 0),
+                 new VertexElement(sizeof(float) * 6, VertexElementFormat.Vector2, VertexElementUsage.TextureCoordinate, 0)};
                     return result;
                 }
             }

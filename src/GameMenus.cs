@@ -271,9 +271,9 @@ namespace Missile_Escape___x86
 			completion.Cancelled += Back;
 			AddScreen(completion);
 
-			// No Activated or Cancelled handlers are wired here, yet Back still handles
-			// PlaneUnlocked; whatever routes input to that screen must reach Back.
 			planeUnlocked = new Screen(10, "New plane UNLOCKED !", draw2D, AlignX.Center, false);
+			planeUnlocked.Activated += Back;
+			planeUnlocked.Cancelled += Back;
 			AddScreen(planeUnlocked);
 
 			chooseBG = new MenuScreen(11, "Choose an Ocean", draw2D, AlignX.Center, false);

@@ -26,7 +26,6 @@ namespace Maximinus
 			maxEndSize = 160f;
 			minRotateSpeed = -1f;
 			maxRotateSpeed = 1f;
-			AdditiveBlending = true;
 		}
 	}
 }

@@ -238,7 +238,7 @@ namespace Missile_Escape___x86
 					warningIncomingMissile = false;
 					callbacks.WarningAlmostIncomingReset();
 					// currentTimer and gameplayTimer both run for the mode's success time, but
-					// only gameplayTimer survives pauses; the missile warning reads currentTimer.
+					// only gameplayTimer survives pauses, and the missile warning reads it.
 					currentTimer = new Maximinus.Timer(gameTime, currentMode.TimeForSuccesSeconds);
 					if(previous == State.InMenu)
 						gameplayTimer.UnPause(gameTime);
@@ -277,7 +277,7 @@ namespace Missile_Escape___x86
 			// Fires at most once per Playing entry, because warningIncomingMissile is cleared on
 			// entering Playing, and only in the last second before a new missile in non-reset
 			// modes.
-			return !warningIncomingMissile && !callbacks.IsLastLevel && Current == State.Playing && !currentMode.ResetMissilesBetweenLevels && currentTimer.RemainingSeconds(gameTime) < IncomingWarningTimeSeconds;
+			return !warningIncomingMissile && !callbacks.IsLastLevel && Current == State.Playing && !currentMode.ResetMissilesBetweenLevels && gameplayTimer.RemainingSeconds(gameTime) < IncomingWarningTimeSeconds;
 		}
 	}
 }

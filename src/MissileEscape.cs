@@ -795,7 +795,7 @@ namespace Missile_Escape___x86
 				// start demo				
 				objects.UpdateDemo(gameTime, state.Current == GameState.State.InMenu ? Rectangle.Empty : menus.CurrentOverlay);
 				
-				if(state.Current == GameState.State.InMenu)
+				if(state.Current == GameState.State.Init)
 					state.demoStartedInStateInit = true;
 			}			
 			

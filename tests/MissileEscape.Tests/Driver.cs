@@ -25,6 +25,11 @@ namespace MissileEscape.Tests
 		public static readonly string ConfigFolder = Path.Combine(Path.GetTempPath(), "missile-escape-tests-" + Environment.ProcessId);
 		public static Missile_Escape___x86.MissileEscape Game;
 		static double seconds;
+		/// <summary>
+		/// One GameTime kept and moved on each frame, as the game's Tick does: the game keeps it
+		/// (GameMenus reads it again when the ocean is chosen).
+		/// </summary>
+		static readonly GameTime clock = new GameTime();
 
 		internal static GameState State { get { return Get<GameState>("state"); } }
 		internal static GameMenus Menus { get { return Get<GameMenus>("menus"); } }
@@ -61,11 +66,11 @@ namespace MissileEscape.Tests
 				Game = new Missile_Escape___x86.MissileEscape();
 				Game.RunOneFrame();
 			}
+			WaitForBackground();
 			if (Directory.Exists(ConfigFolder))
 			{
 				Directory.Delete(ConfigFolder, true);
 			}
-			WaitForBackground();
 			Guide.IsTrialMode = trial;
 			Completion.Load(new bool[Completion.valueLength]);
 			Missile_Escape___x86.Plane.UpdateTexturesUnlock();
@@ -131,8 +136,9 @@ namespace MissileEscape.Tests
 		{
 			RunMainThreadQueue();
 			seconds += dt;
-			GameTime gameTime = new GameTime(TimeSpan.FromSeconds(seconds), TimeSpan.FromSeconds(dt));
-			typeof(Missile_Escape___x86.MissileEscape).GetMethod("Update", Private).Invoke(Game, new object[] { gameTime });
+			clock.TotalGameTime = TimeSpan.FromSeconds(seconds);
+			clock.ElapsedGameTime = TimeSpan.FromSeconds(dt);
+			typeof(Missile_Escape___x86.MissileEscape).GetMethod("Update", Private).Invoke(Game, new object[] { clock });
 		}
 
 		public static void Run(int frames, double dt = Frame60)

@@ -30,7 +30,7 @@ namespace Maximinus.Menus
 		/// Puts the first difficulty row of the Completion message on y 250, where GameMenus
 		/// draws its chart.
 		/// </summary>
-		const float TitleTop = 107f;
+		const float TitleTop = 122f;
 		const float LeftX = 155f;
 		const int Margin = 25;
 		static readonly Vector2 ImageBox = new Vector2(800f, 400f);

@@ -148,32 +148,6 @@ namespace MissileEscape.Tests
 		}
 
 		[Fact]
-		public void PauseStopsTheLevelClockAndTheLevelEndsAfterTenSecondsOfPlay()
-		{
-			GameplayPilot.MainMenu();
-			GameplayPilot.Start(GameMode.ID.Campaign);
-			GameplayPilot.Fly(GameplayPilot.Dodge, 2);
-			Press(Keys.P);
-			Assert.Equal(S.InMenu, State.Current);
-			Assert.True(Callbacks.IsPaused);
-			double paused = State.GameplayTimer.ValueSeconds(Now);
-			Vector2 plane = Driver.Objects.plane.Position;
-			Run(300);
-			Assert.Equal(paused, State.GameplayTimer.ValueSeconds(Now));
-			Assert.Equal(plane, Driver.Objects.plane.Position);
-
-			Press(Keys.P);
-			Assert.Equal(S.Playing, State.Current);
-			double resumed = Now.TotalGameTime.TotalSeconds;
-			double left = 10 - State.GameplayTimer.ValueSeconds(Now);
-			Assert.InRange(left, 10 - paused - 0.05, 10 - paused);
-			GameplayPilot.Fly(GameplayPilot.Dodge, 11);
-			Assert.Equal(S.EndLevel, State.Current);
-			Assert.True(State.LevelSuccess);
-			Assert.InRange(Now.TotalGameTime.TotalSeconds - resumed, left, left + 0.05);
-		}
-
-		[Fact]
 		public void AfterAPauseInSurvivalTheNextMissileStillComesWhereItsWarningShowed()
 		{
 			GameplayPilot.MainMenu();

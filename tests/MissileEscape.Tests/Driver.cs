@@ -22,7 +22,7 @@ namespace MissileEscape.Tests
 		const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 		public const double Frame60 = 1.0 / 60.0;
 
-		public static readonly string ConfigFolder = Path.Combine(Path.GetTempPath(), "missile-escape-tests-" + Environment.ProcessId);
+		public static readonly string ConfigFolder = Path.Combine(Path.GetTempPath(), "game-settings-tests-" + Environment.ProcessId);
 		public static Missile_Escape___x86.MissileEscape Game;
 		static double seconds;
 		/// <summary>

@@ -26,7 +26,7 @@ namespace Microsoft.Xna.Framework.Media
 
 		public void Play(Video video)
 		{
-			if (frame != null && (video.Width != frame.Width || video.Height != frame.Height || video.GraphicsDevice != frame.GraphicsDevice))
+			if (frame != null && video != this.video)
 			{
 				frame.Dispose();
 				frame = null;

@@ -89,6 +89,14 @@ namespace MissileEscape.Tests
 		public static void ToMainMenu(bool trial = true)
 		{
 			Fresh(trial);
+			EnterToMainMenu();
+		}
+
+		/// <summary>
+		/// Enter finds the controller and the settings load into the main menu.
+		/// </summary>
+		public static void EnterToMainMenu()
+		{
 			Run(3);
 			Press(Microsoft.Xna.Framework.Input.Keys.Enter);
 			Run(2);

@@ -30,12 +30,20 @@ namespace MissileEscape.Tests
 		/// </summary>
 		public static void MainMenu(bool trial = true)
 		{
+			FromFrameZero();
+			ToMainMenu(trial);
+		}
+
+		/// <summary>
+		/// The frame count from zero, as in a new process, once the game exists.
+		/// </summary>
+		public static void FromFrameZero()
+		{
 			if (Driver.Game == null)
 			{
-				Fresh(trial);
+				Fresh();
 			}
 			Maximinus.MaximinusGame.CurrentFrame = 0;
-			ToMainMenu(trial);
 		}
 
 		/// <summary>
@@ -145,16 +153,8 @@ namespace MissileEscape.Tests
 		}
 	}
 
-	public class GameplayTests : IDisposable
+	public class GameplayTests
 	{
-		/// <summary>
-		/// A finished level saves on a worker; the next test's Fresh must not pull its folder away.
-		/// </summary>
-		public void Dispose()
-		{
-			WaitForBackground();
-		}
-
 		[Fact]
 		public void MissionsClearedLevelBringsOneMoreMissileAndAHitReplaysTheLevel()
 		{
@@ -337,11 +337,7 @@ namespace MissileEscape.Tests
 		[Fact]
 		public void DemoPlanesFlyAfterSixtyFramesAndOnTheIdleMainMenu()
 		{
-			if (Driver.Game == null)
-			{
-				Fresh();
-			}
-			Maximinus.MaximinusGame.CurrentFrame = 0;
+			GameplayPilot.FromFrameZero();
 			Fresh();
 			GamePlane[] demo = (GamePlane[])Field(Driver.Objects, "demoPlanes");
 			Vector2[] at = Positions(demo);

@@ -252,15 +252,10 @@ namespace MissileEscape.Tests
 		/// </summary>
 		public static void StartWith(byte[] settingsFile)
 		{
-			WaitForBackground();
 			Fresh();
 			Directory.CreateDirectory(Path.GetDirectoryName(SettingsFile));
 			File.WriteAllBytes(SettingsFile, settingsFile);
-			Run(3);
-			Press(Keys.Enter);
-			Run(2);
-			WaitForBackground();
-			Run(2);
+			EnterToMainMenu();
 		}
 	}
 }

@@ -10,16 +10,8 @@ using S = Missile_Escape___x86.GameState.State;
 
 namespace MissileEscape.Tests
 {
-	public class RulesTests : IDisposable
+	public class RulesTests
 	{
-		/// <summary>
-		/// A finished level saves on a worker; the next test's Fresh must not pull its folder away.
-		/// </summary>
-		public void Dispose()
-		{
-			WaitForBackground();
-		}
-
 		[Fact]
 		public void GameModeGetFindsEachModeAndRefusesAnUnknownOne()
 		{

@@ -4,11 +4,14 @@ using System;
 
 namespace Microsoft.Xna.Framework
 {
-    public static class GameTimeExtensions
-    {
-        extension(GameTime gameTime)
-        {
-            public TimeSpan TotalRealTime => gameTime.TotalGameTime;
-        }
-    }
+	public static class GameTimeExtensions
+	{
+		extension(GameTime gameTime)
+		{
+			public TimeSpan TotalRealTime
+			{
+				get { return gameTime.TotalGameTime; }
+			}
+		}
+	}
 }

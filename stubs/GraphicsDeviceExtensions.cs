@@ -1,85 +1,84 @@
-// Stands in for XNA 3.1 GraphicsDevice members that MonoGame lacks: RenderState (see RenderState.cs),
-// ClipPlanes (kept only: MonoGame has no fixed-function clip planes), Vertices[n].SetSource (stream 0
-// is MonoGame's SetVertexBuffer), a settable VertexDeclaration (kept only: in MonoGame the vertex
-// buffer carries its declaration) and ResolveBackBuffer (copies the back buffer's pixels into the
-// texture). Per-device values live in a ConditionalWeakTable.
-using System;
-using System.Runtime.CompilerServices;
-
+// Stands in for XNA 3.1 GraphicsDevice members that MonoGame lacks. RenderState (see
+// RenderState.cs) is set by the game. ClipPlanes, Vertices[0].SetSource, the settable
+// VertexDeclaration and ResolveBackBuffer are only called by WaterWithIslands, which nothing
+// creates: the clip planes and the declaration are kept values (MonoGame has no fixed-function
+// clip planes, and its vertex buffer carries its declaration), stream 0's SetSource is
+// SetVertexBuffer, and ResolveBackBuffer copies the back buffer's pixels into the texture.
 namespace Microsoft.Xna.Framework.Graphics
 {
-    public sealed class ClipPlane
-    {
-        public Plane Plane { get; set; }
-        public bool IsEnabled { get; set; }
-    }
+	public class ClipPlane
+	{
+		public Plane Plane { get; set; }
+		public bool IsEnabled { get; set; }
+	}
 
-    public sealed class ClipPlaneCollection
-    {
-        readonly ClipPlane[] planes = { new(), new(), new(), new(), new(), new() };
-        public ClipPlane this[int index] => planes[index];
-        public void DisableAll() { foreach (ClipPlane p in planes) p.IsEnabled = false; }
-    }
+	public class ClipPlaneCollection
+	{
+		ClipPlane[] planes = new ClipPlane[] { new ClipPlane() };
 
-    public readonly struct VertexStream
-    {
-        readonly GraphicsDevice device;
-        readonly int index;
-        internal VertexStream(GraphicsDevice device, int index) { this.device = device; this.index = index; }
+		public ClipPlane this[int index]
+		{
+			get { return planes[index]; }
+		}
 
-        public void SetSource(VertexBuffer vertexBuffer, int offsetInBytes, int vertexStride)
-        {
-            if (index != 0) throw new NotSupportedException("only vertex stream 0 is stood in for");
-            device.SetVertexBuffer(vertexBuffer, offsetInBytes / vertexStride);
-        }
-    }
+		public void DisableAll()
+		{
+			foreach (ClipPlane plane in planes)
+			{
+				plane.IsEnabled = false;
+			}
+		}
+	}
 
-    public sealed class VertexStreamCollection
-    {
-        readonly GraphicsDevice device;
-        internal VertexStreamCollection(GraphicsDevice device) { this.device = device; }
-        public VertexStream this[int index] => new VertexStream(device, index);
-    }
+	public class VertexStream
+	{
+		GraphicsDevice device;
 
-    public static class GraphicsDeviceExtensions
-    {
-        sealed class DeviceExtras
-        {
-            public RenderState RenderState;
-            public readonly ClipPlaneCollection ClipPlanes = new();
-            public VertexStreamCollection Vertices;
-            public VertexDeclaration VertexDeclaration;
-        }
+		internal VertexStream(GraphicsDevice device)
+		{
+			this.device = device;
+		}
 
-        static readonly ConditionalWeakTable<GraphicsDevice, DeviceExtras> extras = new();
+		public void SetSource(VertexBuffer vertexBuffer, int offsetInBytes, int vertexStride)
+		{
+			device.SetVertexBuffer(vertexBuffer, offsetInBytes / vertexStride);
+		}
+	}
 
-        static DeviceExtras Of(GraphicsDevice device) => extras.GetValue(device, d => new DeviceExtras
-        {
-            RenderState = new RenderState(d),
-            Vertices = new VertexStreamCollection(d),
-        });
+	public static class GraphicsDeviceExtensions
+	{
+		static ClipPlaneCollection clipPlanes = new ClipPlaneCollection();
+		static VertexDeclaration vertexDeclaration;
 
-        extension(GraphicsDevice device)
-        {
-            public RenderState RenderState => Of(device).RenderState;
-            public ClipPlaneCollection ClipPlanes => Of(device).ClipPlanes;
-            public VertexStreamCollection Vertices => Of(device).Vertices;
+		extension(GraphicsDevice device)
+		{
+			public RenderState RenderState
+			{
+				get { return new RenderState(device); }
+			}
 
-            public VertexDeclaration VertexDeclaration
-            {
-                get => Of(device).VertexDeclaration;
-                set => Of(device).VertexDeclaration = value;
-            }
+			public ClipPlaneCollection ClipPlanes
+			{
+				get { return clipPlanes; }
+			}
 
-            public void ResolveBackBuffer(ResolveTexture2D resolveTarget)
-            {
-                int w = Math.Min(resolveTarget.Width, device.PresentationParameters.BackBufferWidth);
-                int h = Math.Min(resolveTarget.Height, device.PresentationParameters.BackBufferHeight);
-                Rectangle rect = new Rectangle(0, 0, w, h);
-                Color[] pixels = new Color[w * h];
-                device.GetBackBufferData(rect, pixels, 0, pixels.Length);
-                resolveTarget.SetData(0, rect, pixels, 0, pixels.Length);
-            }
-        }
-    }
+			public VertexStream[] Vertices
+			{
+				get { return new VertexStream[] { new VertexStream(device) }; }
+			}
+
+			public VertexDeclaration VertexDeclaration
+			{
+				get { return vertexDeclaration; }
+				set { vertexDeclaration = value; }
+			}
+
+			public void ResolveBackBuffer(ResolveTexture2D resolveTarget)
+			{
+				Color[] pixels = new Color[resolveTarget.Width * resolveTarget.Height];
+				device.GetBackBufferData(pixels);
+				resolveTarget.SetData(pixels);
+			}
+		}
+	}
 }

@@ -141,7 +141,7 @@ namespace Missile_Escape___x86
 
 		public float TurnRatioRadians
 		{
-			get { return turnRatio; }
+			get { return MathHelper.ToRadians(turnRatio); }
 		}
 
 		public float TurnRatioForEngine
@@ -559,10 +559,10 @@ namespace Missile_Escape___x86
 
 			velocity = Vector2.Normalize(velocity + this.wantedDirection * turnSpeed);
 
-			// The angle comes out in degrees, but it is folded into the ±π range by steps of π.
+			// The angle comes out in degrees, folded into the ±180 range by steps of 360.
 			turnRatio = (float) MyMath.AngleDegBetweenVectors(oldVelocity, velocity);
-			while (turnRatio >  Math.PI) { turnRatio -= (float) Math.PI * 1; }
-			while (turnRatio < -Math.PI) { turnRatio += (float) Math.PI * 1; }
+			while (turnRatio >  180) { turnRatio -= 360; }
+			while (turnRatio < -180) { turnRatio += 360; }
 		}
 
 		protected void SteerToWantedPosition(Vector2 wantedPosition)

@@ -537,9 +537,10 @@ namespace Missile_Escape___x86
 				deferredStartTimerMainMenu = false;
 				timeInMainMenu.Restart(gameTime, 6f);
 			}
-			// Cleared every frame, so a pending burst only survives until the next Update;
-			// ChangeFocus sets it to the next frame.
-			focusJustChanged = 0;
+			// ChangeFocus sets it to the next frame; it is cleared once that frame has had its
+			// burst.
+			if (focusJustChanged <= MaximinusGame.CurrentFrame)
+				focusJustChanged = 0;
 		}
 
 		public void HandleInput(Input.Action action)

@@ -387,12 +387,12 @@ namespace Missile_Escape___x86
 						Matrix meshWorld = mesh.World;
 						
 						if(mesh == skySphere)
-							meshWorld *= BackgroundChoose.CurrentMatrix;
+							mesh.World = meshWorld * BackgroundChoose.CurrentMatrix;
 						
 						// The sky sphere's world is rotated by the chosen background before the
 						// reflection matrix is applied, so the reflected sky matches the chosen
 						// background.
-						mesh.World = meshWorld * reflMatrix;
+						mesh.World *= reflMatrix;
 						
 						// gameTimeForWater is only set in Update after post-init, so it holds the
 						// previous Update's time here.

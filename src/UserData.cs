@@ -48,7 +48,7 @@ namespace Missile_Escape___x86
 			public int Plane
 			{ get{ return plane; } }
 			public bool[] CompletionData
-			{ get{ return completion; } }
+			{ get{ return (bool[])completion.Clone(); } }
 			public bool EnableMusic
 			{ get{ return enableMusic; } }
 			public bool EnableSoundWarning
@@ -169,9 +169,9 @@ namespace Missile_Escape___x86
 					RequireSaving = true;
 				this.enableSoundPlane = enableSoundPlane;
 				
-				// Reference comparison: the same array edited in place counts as unchanged, so a
-				// changed completion set must arrive as a new array to be saved.
-				if (this.completion != completion)
+				// Compared by content; CompletionData hands out a copy, so an edited copy counts as
+				// changed.
+				if (!System.Linq.Enumerable.SequenceEqual(this.completion, completion))
 					RequireSaving = true;
 				this.completion = completion;
 				

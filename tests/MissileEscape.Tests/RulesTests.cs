@@ -107,6 +107,8 @@ namespace MissileEscape.Tests
 				Vector2 heading = Vector2.Normalize(plane.VeloTimeSpeed);
 				// Heading right on the screen (y down), clockwise means toward +y.
 				Assert.Equal(Math.Sign(ratio), Math.Sign(Math.Round(heading.Y, 4)));
+				// the turn of this frame, in radians, as the engine sound reads it
+				Assert.Equal(Math.Atan2(heading.Y, heading.X), plane.TurnRatioRadians, 3);
 			}
 			Vector2 wanted = new Vector2(-1, 2);
 			for (int i = 0; i < 60; i++)
@@ -137,6 +139,13 @@ namespace MissileEscape.Tests
 			Background.ChangeLevel();
 			Assert.Equal(first, Background.CurrentMatrix);
 			Assert.Equal(new[] { clouds, coral }.OrderBy(m => m.M22), new[] { first, second }.OrderBy(m => m.M22));
+
+			// the water's reflection pass turns the sky for one draw and puts its world back
+			Background.NewGameChoiceIs(Background.ID.Clouds);
+			Maximinus.Mesh sky = Get<Maximinus.Mesh>("skySphere");
+			Matrix world = sky.World;
+			Player.Render();
+			Assert.Equal(world, sky.World);
 		}
 
 		[Fact]

@@ -103,7 +103,7 @@ namespace MissileEscape.Tests
 					case 0: difficulty = (difficulty + 1) % 3; break;
 					case 1: steering = 1 - steering; break;
 					case 2: plane++; break;
-					case 3: completion = (bool[])completion.Clone(); break;
+					case 3: completion[0] = true; break;
 					case 4: music = !music; break;
 					case 5: warning = !warning; break;
 					case 6: planeSound = !planeSound; break;

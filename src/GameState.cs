@@ -132,11 +132,11 @@ namespace Missile_Escape___x86
 						if (Sounds.SoundWarning)
 							Audio.PlaySFX(Audio.SFXID.Warning);
 					}
-					bool	unlockedPlaneNumber;
+					bool	planeUnlocked;
 					int		newPlaneNumber;
 					if (gameplayTimer.IsFinished(gameTime)) {
-						callbacks.FinishLevel((int)currentMode.id, difficulty, out unlockedPlaneNumber, out newPlaneNumber);
-						if (unlockedPlaneNumber) {
+						callbacks.FinishLevel((int)currentMode.id, difficulty, out planeUnlocked, out newPlaneNumber);
+						if (planeUnlocked) {
 							newPlaneJustUnlocked = true;
 							planeUnlockedNumber = newPlaneNumber;
 						}

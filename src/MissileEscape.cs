@@ -615,7 +615,7 @@ namespace Missile_Escape___x86
 			{
 				spriteBatch.Begin();
 					
-				float MyColor = 1;
+				float alpha = 1;
 				float movement = 0;
 				if(gameTime.TotalRealTime.TotalSeconds > splashScreenDurationSec)
 				{
@@ -626,7 +626,7 @@ namespace Missile_Escape___x86
 				
 				draw2D.SpriteBatch.Draw(draw2D.BlankTex, new Rectangle((int)movement, 0, 
 				                                                       (int)draw2D.ScreenSize.X, (int)draw2D.ScreenSize.Y), 
-				                        new Color(Color.Black, MyColor));		                         
+				                        new Color(Color.Black, alpha));		                         
 			
 				
 				if(maximinus != null)
@@ -637,7 +637,7 @@ namespace Missile_Escape___x86
 				              		    	          (int)(draw2D.ScreenSize.Y/2
 				      		    	                      - maximinus.Height/2), 
 				              		    	          maximinus.Width, maximinus.Height), 
-				              		    	          								 new Color(Color.White, MyColor));
+				              		    	          								 new Color(Color.White, alpha));
 				}			
 					
 				spriteBatch.End();
@@ -739,14 +739,14 @@ namespace Missile_Escape___x86
 			if(input.PadIndexFound)
 			{
 				// the pad using is detected
-				bool can_beak = false;
+				bool canBreak = false;
 				
 				switch(loadsave.state)
 				{
 				case LoadSave.State.FirstLoading:
 					loadsave.ChooseDevice(input.PlayerIndex);
 					
-					can_beak = false;
+					canBreak = false;
 					
 					// ensuring this one is played
 					Audio.PlaySFX(Audio.SFXID.Menu);
@@ -757,7 +757,7 @@ namespace Missile_Escape___x86
 					break;
 					
 				case LoadSave.State.InitializingDevice:
-					can_beak = false;
+					canBreak = false;
 					
 					break;
 					
@@ -768,16 +768,16 @@ namespace Missile_Escape___x86
 					// on the next frame.
 					loadsave.state = LoadSave.State.ReadingInLaunchTrial;
 				
-					can_beak = false;
+					canBreak = false;
 				
 					break;
 					
 				case LoadSave.State.ReadingInLaunchTrial:
-					can_beak = true;
+					canBreak = true;
 					break;
 				}
 				
-				if(!can_beak)
+				if(!canBreak)
 				{					
 					return;
 				}								

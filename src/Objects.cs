@@ -242,18 +242,17 @@ namespace Missile_Escape___x86
 					{
 						debugCollisionPoint = new Maximinus.CrossRoundLine(
 						    plane.CollisionPointTransformed, 20.0f);
-						Vector3 origin = Vector3.Zero;
-						// All particles spawn at the collision point. The zero vector is passed as
-						// the second argument, presumably a zero initial velocity.
+						Vector3 velocity = Vector3.Zero;
+						// All particles spawn at the collision point with a zero initial velocity.
 						for (int index = 0; index < MissileEscape.ParticleSystems.numExplosionParticles; index++)
 						{
 							particleSystems.explosion.AddParticle(
-								draw2D.ChangePositionFor2D(plane.CollisionPointTransformed), origin);
+								draw2D.ChangePositionFor2D(plane.CollisionPointTransformed), velocity);
 						}
 						for (int index = 0; index < MissileEscape.ParticleSystems.numExplosionSmokeParticles; index++)
 						{
 							particleSystems.explosionSmoke.AddParticle(
-								draw2D.ChangePositionFor2D(plane.CollisionPointTransformed), origin);
+								draw2D.ChangePositionFor2D(plane.CollisionPointTransformed), velocity);
 						}
 						state.Change(gameTime, GameState.State.EndLevel);
 						// for collision debug only...

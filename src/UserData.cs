@@ -20,11 +20,11 @@ namespace Missile_Escape___x86
 		public class Settings
 		{
 			// the values we expect here
-			public enum DifficutlyValues{ Easy, Medium, Hard }
+			public enum DifficultyValues{ Easy, Medium, Hard }
 			public enum SteeringValues{ Radial, LeftRight }
 			
 			// the actual values
-			DifficutlyValues difficulty;
+			DifficultyValues difficulty;
 			SteeringValues steering;
 			int plane;
 			bool[] completion;
@@ -34,7 +34,7 @@ namespace Missile_Escape___x86
 			[Serializable]
 			public struct SaveData
 			{
-				public DifficutlyValues difficulty;
+				public DifficultyValues difficulty;
 				public SteeringValues steering;
 				public bool[] completion;
 				public int plane;
@@ -91,11 +91,11 @@ namespace Missile_Escape___x86
 			// perform this task when no file is found
 			public void LoadFactorySettings()
 			{
-				difficulty = DifficutlyValues.Medium;
+				difficulty = DifficultyValues.Medium;
 				
 				// all trial users are posted on easy
 				if (Maximinus.Trial.IsTrial)
-					difficulty = DifficutlyValues.Easy;
+					difficulty = DifficultyValues.Easy;
 				
 				steering = SteeringValues.Radial;
 				plane = 0;
@@ -179,15 +179,15 @@ namespace Missile_Escape___x86
 					RequireSaving = true;
 				this.plane = plane;
 				
-				DifficutlyValues newDifficulty;
+				DifficultyValues newDifficulty;
 				// Maps the integer from callers back to the enum; values outside 0 to 2 are
 				// rejected.
-				if (difficulty == (int)UserData.Settings.DifficutlyValues.Easy) {
-					newDifficulty = UserData.Settings.DifficutlyValues.Easy;
-				} else if (difficulty == (int)UserData.Settings.DifficutlyValues.Medium) {
-					newDifficulty = UserData.Settings.DifficutlyValues.Medium;
-				} else if (difficulty == (int)UserData.Settings.DifficutlyValues.Hard) {
-					newDifficulty = UserData.Settings.DifficutlyValues.Hard;
+				if (difficulty == (int)UserData.Settings.DifficultyValues.Easy) {
+					newDifficulty = UserData.Settings.DifficultyValues.Easy;
+				} else if (difficulty == (int)UserData.Settings.DifficultyValues.Medium) {
+					newDifficulty = UserData.Settings.DifficultyValues.Medium;
+				} else if (difficulty == (int)UserData.Settings.DifficultyValues.Hard) {
+					newDifficulty = UserData.Settings.DifficultyValues.Hard;
 				} else {
 					// Checked after the sound, completion and plane values are already stored, so
 					// a bad difficulty throws with those changes kept.

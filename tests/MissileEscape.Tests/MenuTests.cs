@@ -35,7 +35,7 @@ namespace MissileEscape.Tests
 			Assert.Equal(Id.Main, Screen);
 			WaitForBackground();
 			UserData.Settings.SaveData saved = Player.Saved();
-			Assert.Equal(UserData.Settings.DifficutlyValues.Medium, saved.difficulty);
+			Assert.Equal(UserData.Settings.DifficultyValues.Medium, saved.difficulty);
 			Assert.Equal(UserData.Settings.SteeringValues.LeftRight, saved.steering);
 			Assert.False(saved.enableMusic);
 			Assert.False(saved.enableSoundWarning);
@@ -215,7 +215,7 @@ namespace MissileEscape.Tests
 
 		public static void UnlockPlaneOne()
 		{
-			Completion.FinishLevel((int)GameMode.ID.Campaign, (int)UserData.Settings.DifficutlyValues.Easy, 5, out _, out _);
+			Completion.FinishLevel((int)GameMode.ID.Campaign, (int)UserData.Settings.DifficultyValues.Easy, 5, out _, out _);
 			Menus.UpdateCompletion();
 		}
 

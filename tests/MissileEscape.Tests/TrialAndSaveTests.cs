@@ -46,7 +46,7 @@ namespace MissileEscape.Tests
 			Assert.Equal(2, State.difficulty);
 			Assert.Equal(Input.SteeringScheme.LeftRight, State.steeringScheme);
 			Assert.False(GameState.Sounds.Music);
-			Assert.True(Completion.Value((int)GameMode.ID.Campaign, (int)UserData.Settings.DifficutlyValues.Easy, 1));
+			Assert.True(Completion.Value((int)GameMode.ID.Campaign, (int)UserData.Settings.DifficultyValues.Easy, 1));
 			Press(Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Enter);
 			Assert.Equal(new[] { 2, 1, 0, 1, 1 }, ((MenuScreen)Field(Menus, "settings")).entries.Select(e => e.choiceValue));
 		}
@@ -60,7 +60,7 @@ namespace MissileEscape.Tests
 			byte[] saved = File.ReadAllBytes(Player.SettingsFile);
 			Player.StartWith(saved.Take(saved.Length / 2).ToArray());
 			Assert.Equal(GameState.State.InMenu, State.Current);
-			Assert.Equal((int)UserData.Settings.DifficutlyValues.Easy, State.difficulty);
+			Assert.Equal((int)UserData.Settings.DifficultyValues.Easy, State.difficulty);
 			Press(Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Enter);
 			Assert.Equal(0, ((MenuScreen)Field(Menus, "settings")).entries[0].choiceValue);
 		}

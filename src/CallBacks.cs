@@ -185,8 +185,8 @@ namespace Missile_Escape___x86
 
         public void NextLevel()
         {
-            // The missile count stops at 20, which is also the value IsLastLevel tests for.
-            if (objects.nbMissiles < 20)
+            // The missile count stops at MaxLevels, which is also the value IsLastLevel tests for.
+            if (objects.nbMissiles < GameState.MaxLevels)
             {
                 ++objects.nbMissiles;
             }
@@ -200,7 +200,7 @@ namespace Missile_Escape___x86
         {
             if (DebugStressTest)
             {
-                objects.nbMissiles = 20;
+                objects.nbMissiles = GameState.MaxLevels;
                 DebugStressTest = false;
             }
             else
@@ -451,7 +451,7 @@ namespace Missile_Escape___x86
 
         public bool IsLastLevel
         {
-            get { return objects.nbMissiles == 20; }
+            get { return objects.nbMissiles == GameState.MaxLevels; }
         }
 
         /// <summary>

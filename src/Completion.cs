@@ -166,12 +166,12 @@ namespace Missile_Escape___x86
                 case 2:
                     return Value((int)GameMode.ID.Survival, (int)UserData.Settings.DifficultyValues.Easy, 5) || Value((int)GameMode.ID.Survival, (int)UserData.Settings.DifficultyValues.Medium, 3);
                 case 3:
-                    return Value((int)GameMode.ID.Campaign, (int)UserData.Settings.DifficultyValues.Easy, 20) || Value((int)GameMode.ID.Campaign, (int)UserData.Settings.DifficultyValues.Medium, 20);
+                    return Value((int)GameMode.ID.Campaign, (int)UserData.Settings.DifficultyValues.Easy, nbLevels) || Value((int)GameMode.ID.Campaign, (int)UserData.Settings.DifficultyValues.Medium, nbLevels);
                 case 4:
                     return Value((int)GameMode.ID.Survival, (int)UserData.Settings.DifficultyValues.Easy, 12) || Value((int)GameMode.ID.Survival, (int)UserData.Settings.DifficultyValues.Medium, 10) ||
                         Value((int)GameMode.ID.Survival, (int)UserData.Settings.DifficultyValues.Hard, 10);
                 case 5:
-                    return Value((int)GameMode.ID.Campaign, (int)UserData.Settings.DifficultyValues.Hard, 20);
+                    return Value((int)GameMode.ID.Campaign, (int)UserData.Settings.DifficultyValues.Hard, nbLevels);
             }
             throw new Exception("plane num unsupported : " + planeNum);
         }

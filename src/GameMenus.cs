@@ -187,34 +187,34 @@ namespace Missile_Escape___x86
 			// Five blank lines make an empty title block that leaves room for the gameNameSmall
 			// logo drawn in render.
 			string mainTitle = " " + Utils.newLine + " " + Utils.newLine + " " + Utils.newLine + " " + Utils.newLine + " " + Utils.newLine;
-			mainMenu = new MenuScreen(0, mainTitle, draw2D, AlignX.Left, false);
+			mainMenu = new MenuScreen((int)ScreenID.Main, mainTitle, draw2D, AlignX.Left, false);
 			mainMenu.Activated += ActivateMainMenu;
 			mainMenu.Cancelled += Back;
 			// The second argument is the action id and must match MainActionId, not the display
 			// order; Campaign and Survival must be 0 and 1 because ActivateMainMenu casts that id
 			// straight to GameMode.ID.
-			mainMenu.AddEntry(GameMode.Campaign.Name, 0);
-			mainMenu.AddEntry(GameMode.Survival.Name, 1);
-			mainMenu.AddEntry("Plane Hangar", 4);
-			mainMenu.AddEntry("Completion", 6);
-			mainMenu.AddEntry("Settings", 2);
-			mainMenu.AddEntry("Credits", 5);
-			mainMenu.AddEntry("Exit", 3);
+			mainMenu.AddEntry(GameMode.Campaign.Name, (int)MainActionId.LaunchCampaign);
+			mainMenu.AddEntry(GameMode.Survival.Name, (int)MainActionId.LaunchSurvival);
+			mainMenu.AddEntry("Plane Hangar", (int)MainActionId.LaunchGarage);
+			mainMenu.AddEntry("Completion", (int)MainActionId.Completion);
+			mainMenu.AddEntry("Settings", (int)MainActionId.Settings);
+			mainMenu.AddEntry("Credits", (int)MainActionId.Credits);
+			mainMenu.AddEntry("Exit", (int)MainActionId.Exit);
 			AddScreen(mainMenu);
 
-			settings = new MenuScreen(1, "Settings", draw2D, AlignX.Center, false);
-			settings.AddMultipleChoiceEntry("Difficulty", 0, difficultyValues, GameState.DefaultDifficulty);
-			settings.AddMultipleChoiceEntry("Steering", 1, inputValues, (int)GameState.DefaultSteeringScheme);
+			settings = new MenuScreen((int)ScreenID.Settings, "Settings", draw2D, AlignX.Center, false);
+			settings.AddMultipleChoiceEntry("Difficulty", (int)SettingsActionId.ChangeDifficulty, difficultyValues, GameState.DefaultDifficulty);
+			settings.AddMultipleChoiceEntry("Steering", (int)SettingsActionId.ChangeInput, inputValues, (int)GameState.DefaultSteeringScheme);
 			// Trailing spaces line up the on/off values of the boolean entries.
-			settings.AddBooleanEntry("Music                    ", 2, true);
-			settings.AddBooleanEntry("Warning Sound      ", 3, true);
-			settings.AddBooleanEntry("Plane Sound         ", 4, true);
+			settings.AddBooleanEntry("Music                    ", (int)SettingsActionId.ChangeMusic, true);
+			settings.AddBooleanEntry("Warning Sound      ", (int)SettingsActionId.ChangeWarningSound, true);
+			settings.AddBooleanEntry("Plane Sound         ", (int)SettingsActionId.ChangePlaneSound, true);
 			settings.ChangedValue += ChangedValueSettings;
 			settings.Activated += Back;
 			settings.Cancelled += Back;
 			AddScreen(settings);
 
-			planeGarage = new MenuScreen(2, planeGarageTitle, draw2D, AlignX.Center, false);
+			planeGarage = new MenuScreen((int)ScreenID.PlaneGarage, planeGarageTitle, draw2D, AlignX.Center, false);
 			planeGarage.Activated += Back;
 			planeGarage.Cancelled += Back;
 			planeGarage.ChangedValue += ChangedValueGarage;
@@ -223,60 +223,59 @@ namespace Missile_Escape___x86
 			{
 				planeTextures.Add(new MenuEntryValue<TextureWithName>(i, new TextureWithName(texPlane[i], Plane.Textures[i].name), draw2D.Font, 0));
 			}
-			// Entry id 5 matches SettingsActionId.ChangePlane.
-			planeGarage.AddMultipleChoiceImageEntry("", 5, planeTextures, 0);
+			planeGarage.AddMultipleChoiceImageEntry("", (int)SettingsActionId.ChangePlane, planeTextures, 0);
 			planeGarage.UpdateCustomColorForEntry(0, Completion.PlaneUnlockInfoColor);
 			AddScreen(planeGarage);
 
 			// The extra constructor argument is given only here.
-			pause = new MenuScreen(3, "Pause", draw2D, AlignX.Left, false, 0);
+			pause = new MenuScreen((int)ScreenID.Pause, "Pause", draw2D, AlignX.Left, false, 0);
 			pause.Activated += ActivatePauseMenu;
 			pause.Cancelled += Back;
-			pause.AddEntry("Resume", 0);
-			pause.AddEntry("Main Menu", 1);
+			pause.AddEntry("Resume", (int)PauseActionId.Resume);
+			pause.AddEntry("Main Menu", (int)PauseActionId.MainMenu);
 			AddScreen(pause);
 
-			exitConfirm = new Screen(4, "", draw2D, AlignX.Center, false);
+			exitConfirm = new Screen((int)ScreenID.ExitConfirm, "", draw2D, AlignX.Center, false);
 			exitConfirm.SetEntry(new MenuEntryValue<Texture2D>(0, texExitConfirm, draw2D.Font, 0));
 			exitConfirm.Activated += ActivatedExitConfirm;
 			exitConfirm.Cancelled += Back;
 			AddScreen(exitConfirm);
 
-			credits1 = new Screen(5, "Design and Execution by", draw2D, AlignX.Center, false);
+			credits1 = new Screen((int)ScreenID.Credits1, "Design and Execution by", draw2D, AlignX.Center, false);
 			credits1.SetEntry(new MenuEntryValue<Texture2D>(0, creditsTex1, draw2D.Font, 0));
 			credits1.Activated += Back;
 			credits1.Cancelled += Back;
 			AddScreen(credits1);
 
-			credits2 = new Screen(6, "previous game by Maximinus", draw2D, AlignX.Center, false);
+			credits2 = new Screen((int)ScreenID.Credits2, "previous game by Maximinus", draw2D, AlignX.Center, false);
 			credits2.SetEntry(new MenuEntryValue<Texture2D>(0, creditsTex2, draw2D.Font, 0));
 			credits2.Activated += Back;
 			credits2.Cancelled += Back;
 			AddScreen(credits2);
 
-			credits3 = new Screen(7, "Credits", draw2D, AlignX.Center, false);
+			credits3 = new Screen((int)ScreenID.Credits3, "Credits", draw2D, AlignX.Center, false);
 			credits3.SetEntry(new MenuEntryValue<Texture2D>(0, creditsTex3, draw2D.Font, 0));
 			credits3.Activated += Back;
 			credits3.Cancelled += Back;
 			AddScreen(credits3);
 
-			congrats = new Screen(8, "Congratulations !", draw2D, AlignX.Center, false);
+			congrats = new Screen((int)ScreenID.Congrats, "Congratulations !", draw2D, AlignX.Center, false);
 			congrats.SetEntry(new MenuEntryValue<string>(0, CongratsString.Max, draw2D.Font, 0));
 			congrats.Activated += Back;
 			congrats.Cancelled += Back;
 			AddScreen(congrats);
 
-			completion = new Screen(9, "Completion", draw2D, AlignX.Center, false);
+			completion = new Screen((int)ScreenID.Completion, "Completion", draw2D, AlignX.Center, false);
 			completion.Activated += Back;
 			completion.Cancelled += Back;
 			AddScreen(completion);
 
-			planeUnlocked = new Screen(10, "New plane UNLOCKED !", draw2D, AlignX.Center, false);
+			planeUnlocked = new Screen((int)ScreenID.PlaneUnlocked, "New plane UNLOCKED !", draw2D, AlignX.Center, false);
 			planeUnlocked.Activated += Back;
 			planeUnlocked.Cancelled += Back;
 			AddScreen(planeUnlocked);
 
-			chooseBG = new MenuScreen(11, "Choose an Ocean", draw2D, AlignX.Center, false);
+			chooseBG = new MenuScreen((int)ScreenID.ChooseBG, "Choose an Ocean", draw2D, AlignX.Center, false);
 			chooseBG.Activated += ActivatedChooseBG;
 			chooseBG.Cancelled += Back;
 			chooseBG.ChangedValue += ChangedValueChooseBG;
@@ -309,11 +308,11 @@ namespace Missile_Escape___x86
 			{
 				if (Trial.IsTrial)
 				{
-					chooseBG.entries[0].choiceValue = 1;
+					chooseBG.entries[0].choiceValue = (int)BackgroundChoose.ID.Clouds;
 				}
 				else
 				{
-					chooseBG.entries[0].choiceValue = 0;
+					chooseBG.entries[0].choiceValue = (int)BackgroundChoose.ID.Alternate;
 				}
 			}
 			// The choice value is cast straight to BackgroundChoose.ID, so its ordering must match
@@ -336,11 +335,11 @@ namespace Missile_Escape___x86
 			{
 				case ScreenID.Credits1:
 					PlaySound();
-					ChangeFocus(6);
+					ChangeFocus((int)ScreenID.Credits2);
 					return;
 				case ScreenID.Credits2:
 					PlaySound();
-					ChangeFocus(7);
+					ChangeFocus((int)ScreenID.Credits3);
 					return;
 				// In trial, cancelling the ocean screen starts the game anyway with the forced
 				// ocean instead of returning to the main menu; the integer argument is not read.
@@ -354,25 +353,25 @@ namespace Missile_Escape___x86
 					// ocean screen as soon as the main menu is active.
 					deferredStartLevel = (GameMode.ID)(-1);
 					PlaySound();
-					ChangeFocus(0);
+					ChangeFocus((int)ScreenID.Main);
 					return;
 				case ScreenID.Credits3:
 				case ScreenID.Congrats:
 				case ScreenID.Completion:
 					deferredStartLevel = (GameMode.ID)(-1);
 					PlaySound();
-					ChangeFocus(0);
+					ChangeFocus((int)ScreenID.Main);
 					return;
 				case ScreenID.Settings:
 					PlaySound();
 					// Settings and hangar persist their choices when left, not on each change.
 					BackgroundLaunch.Save(callbacks);
-					ChangeFocus(0);
+					ChangeFocus((int)ScreenID.Main);
 					return;
 				case ScreenID.PlaneGarage:
 					PlaySound();
 					BackgroundLaunch.Save(callbacks);
-					ChangeFocus(0);
+					ChangeFocus((int)ScreenID.Main);
 					return;
 				case ScreenID.Pause:
 					// The unpause waits for Update so it runs with a valid GameTime.
@@ -451,7 +450,7 @@ namespace Missile_Escape___x86
 			switch ((PauseActionId)e.value)
 			{
 				case PauseActionId.MainMenu:
-					ChangeFocus(0);
+					ChangeFocus((int)ScreenID.Main);
 					return;
 				case PauseActionId.Resume:
 					Back(this, new EventArgs());
@@ -471,19 +470,19 @@ namespace Missile_Escape___x86
 					deferredStartLevel = (GameMode.ID)e.value;
 					return;
 				case MainActionId.Settings:
-					ChangeFocus(1);
+					ChangeFocus((int)ScreenID.Settings);
 					return;
 				case MainActionId.Exit:
 					callbacks.State.Exit = true;
 					return;
 				case MainActionId.LaunchGarage:
-					ChangeFocus(2);
+					ChangeFocus((int)ScreenID.PlaneGarage);
 					return;
 				case MainActionId.Credits:
-					ChangeFocus(5);
+					ChangeFocus((int)ScreenID.Credits1);
 					return;
 				case MainActionId.Completion:
-					ChangeFocus(9);
+					ChangeFocus((int)ScreenID.Completion);
 					return;
 			}
 		}
@@ -515,12 +514,12 @@ namespace Missile_Escape___x86
 				}
 			}
 			base.Update(gameTime);
-			// ActiveScreenId 0 confirms the main menu is still focused, so the ocean screen opens
-			// once per request.
-			if (deferredStartLevel != (GameMode.ID)(-1) && ActiveScreenId == 0)
+			// Checking that the main menu is still focused makes the ocean screen open once per
+			// request.
+			if (deferredStartLevel != (GameMode.ID)(-1) && ActiveScreenId == (int)ScreenID.Main)
 			{
 				gameTimeForNewGame = gameTime;
-				ChangeFocus(11);
+				ChangeFocus((int)ScreenID.ChooseBG);
 			}
 			if (deferredUnPause)
 			{
@@ -550,7 +549,7 @@ namespace Missile_Escape___x86
 				return;
 			}
 			// The video toggle is only offered on the second credits page.
-			if (ActiveScreenId == 6)
+			if (ActiveScreenId == (int)ScreenID.Credits2)
 			{
 				ToggleVideoPlay();
 			}
@@ -616,7 +615,7 @@ namespace Missile_Escape___x86
 		protected override void ChangeFocus(int id)
 		{
 			base.ChangeFocus(id);
-			if (id == 0)
+			if (id == (int)ScreenID.Main)
 			{
 				deferredStartTimerMainMenu = true;
 			}
@@ -644,7 +643,7 @@ namespace Missile_Escape___x86
 			if (Trial.IsTrial)
 			{
 				trialBackgroundIsPresent = true;
-				if (ActiveScreenId == 0)
+				if (ActiveScreenId == (int)ScreenID.Main)
 				{
 					bool canPurchase = Trial.UserCanPurchase(playerIndex);
 					if (canPurchase && trialInfo == Rectangle.Empty)
@@ -661,8 +660,8 @@ namespace Missile_Escape___x86
 				}
 				if (trialInfo2 != Rectangle.Empty)
 				{
-					// The lock notice appears only on the hangar (2) and ocean (11) screens.
-					if (activeScreenId == 2 || activeScreenId == 11)
+					// The lock notice appears only on the hangar and ocean screens.
+					if (activeScreenId == (int)ScreenID.PlaneGarage || activeScreenId == (int)ScreenID.ChooseBG)
 					{
 						GenerateParticles(trialInfo2);
 					}
@@ -718,12 +717,12 @@ namespace Missile_Escape___x86
 			if (wasInMenuBeforeExitConfirm)
 			{
 				previousFocus = ActiveScreenId;
-				ChangeFocus(4);
+				ChangeFocus((int)ScreenID.ExitConfirm);
 				return;
 			}
 			// From gameplay the prompt is shown through wantedScreenId rather than ChangeFocus,
 			// and no previous focus is saved.
-			wantedScreenId = 4;
+			wantedScreenId = (int)ScreenID.ExitConfirm;
 		}
 
 		public override Rectangle CurrentOverlay
@@ -768,11 +767,11 @@ namespace Missile_Escape___x86
 				string chart = "";
 				// One row per mode and difficulty, one mark per level 1..20; a blank line
 				// separates the two modes.
-				for (int mode = 0; mode < 2; mode++)
+				for (int mode = 0; mode < Completion.nbModes; mode++)
 				{
-					for (int difficulty = 0; difficulty < 3; difficulty++)
+					for (int difficulty = 0; difficulty < Completion.nbDifficulty; difficulty++)
 					{
-						for (int level = 1; level <= 20; level++)
+						for (int level = 1; level <= Completion.nbLevels; level++)
 						{
 							chart += Completion.Value(mode, difficulty, level) ? "|" : " ";
 						}
@@ -807,11 +806,11 @@ namespace Missile_Escape___x86
 		{
 			switch (activeScreenID)
 			{
-				case 0:
-				case 2:
+				case (int)ScreenID.Main:
+				case (int)ScreenID.PlaneGarage:
 					return true;
 			}
-			return activeScreenID == 11;
+			return activeScreenID == (int)ScreenID.ChooseBG;
 		}
 
 		public class CongratsString

@@ -37,7 +37,7 @@ namespace Missile_Escape___x86
 			startFrame = MaximinusGame.CurrentFrame;
 			
 			// Each turn lasts 50 to 149 frames.
-			endFrame = startFrame + minFrames + rand.Next(100);
+			endFrame = startFrame + minFrames + rand.Next(maxFrames - minFrames);
 
 			maxTurn = (rand.Next(1000) % 1000) / 1000f;
 		}

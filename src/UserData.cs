@@ -104,7 +104,7 @@ namespace Missile_Escape___x86
 				enableSoundWarning = true;
 				
 				// no completion data
-				for (int i = 0; i < 120; i++)
+				for (int i = 0; i < Completion.valueLength; i++)
 					completion[i] = false;
 				
 				isLoaded = true;
@@ -145,7 +145,7 @@ namespace Missile_Escape___x86
 			{
 				// Must be allocated before LoadFactorySettings, which writes all 120 slots and
 				// would fail on a null array.
-				completion = new bool[120];
+				completion = new bool[Completion.valueLength];
 				
 				LoadFactorySettings();
 				// Set after the defaults are applied; LoadFactorySettings never touches the

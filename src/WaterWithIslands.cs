@@ -40,7 +40,7 @@ namespace Missile_Escape___x86
 
             // Projection matrix:
             Matrix projection = Matrix.CreatePerspectiveFieldOfView(
-                0.7853982f,
+                MathHelper.PiOver4,
                 screenSize.X / screenSize.Y, 
                 10,     // the near is expressed in meters
                 350);   // the far plane is 350 meters away

@@ -57,18 +57,16 @@ namespace Missile_Escape___x86
             // Finishing an already finished level leaves the value true, so no plane is reported
             // again.
             values[mode, difficulty, level - 1] = true;
-            int planeUnlockedNumberLocal = -1;
-            bool newPlaneJustUnlockedLocal = false;
+            planeUnlockedNumber = -1;
+            newPlaneJustUnlocked = false;
             for (int i = 0; i < Plane.Textures.Length; i++)
             {
                 if (planesUnlockedOld[i] == false && IsPlaneUnlocked(i))
                 {
-                    newPlaneJustUnlockedLocal = true;
-                    planeUnlockedNumberLocal = i;
+                    newPlaneJustUnlocked = true;
+                    planeUnlockedNumber = i;
                 }
             }
-            newPlaneJustUnlocked = newPlaneJustUnlockedLocal;
-            planeUnlockedNumber = planeUnlockedNumberLocal;
         }
 
         /// <summary>

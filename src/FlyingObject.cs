@@ -323,7 +323,7 @@ namespace Missile_Escape___x86
 				{
 					// Alpha ramps from 0 for the oldest segment toward 1 for the newest, fading
 					// the line.
-					Color tailColor = new Color (Color.Black, (float) readIndex / (float) tailLine1.Count);
+					Color tailColor = new Color (Color.Black, (float) readIndex / tailLine1.Count);
 
 					draw2D.Draw(tailLine1[readIndex], 2f, tailColor, gameTime);
 					if (doubleTail)
@@ -493,24 +493,22 @@ namespace Missile_Escape___x86
 			{
 				AngleDeg_Current_Wanted_Dir = (float)MyMath.AngleDegBetweenVectors(velocity, wantedDirection);
 				{
-					AngleDeg_Current_Wanted_Dir = (float)Math.Abs(AngleDeg_Current_Wanted_Dir);
+					AngleDeg_Current_Wanted_Dir = Math.Abs(AngleDeg_Current_Wanted_Dir);
 					if (AngleDeg_Current_Wanted_Dir > 180)
 					{
 						AngleDeg_Current_Wanted_Dir = 360 - AngleDeg_Current_Wanted_Dir;
 					}
 				}
 
-				float SpeedOffset = speedOffset;
-
 				// Turning more than 15 degrees away from the wanted direction slows the object;
 				// otherwise it accelerates.
 				if (AngleDeg_Current_Wanted_Dir > 15)
 				{
-					speed -= SpeedOffset;
+					speed -= speedOffset;
 				}
 				else
 				{
-					speed += SpeedOffset;
+					speed += speedOffset;
 				}
 			}
 

@@ -92,7 +92,7 @@ namespace Missile_Escape___x86
 							transitionQuitTrial_Texture += 15;
 						// The texture value stays within 0..255; it climbs by 15 per frame after
 						// the ratio is full, so it takes 17 frames from 0 to 255.
-						transitionQuitTrial_Texture = (byte)Math.Min(transitionQuitTrial_Texture, (byte)255);
+						transitionQuitTrial_Texture = Math.Min(transitionQuitTrial_Texture, (byte)255);
 						// If the full version was bought during the transition, the game goes back
 						// to the state it left instead of quitting.
 						if (!Trial.IsTrial)

@@ -109,8 +109,7 @@ namespace Missile_Escape___x86
 
 		GamePadState padGetState(PlayerIndex playerIndex, bool checkForDisco)
 		{
-			GamePadState state = base.padGetState(playerIndex);
-			return state;
+			return base.padGetState(playerIndex);
 		}
 
 		/// <summary>

@@ -21,16 +21,14 @@ namespace Missile_Escape___x86
 			: base (
 			texName, MissileSpeedMax, MissileTurnSpeed, 
 			gamePlayArea.MissileInsertionInfoLevels(number), 
-			draw2D, gamePlayArea, tailSmoke, MissileEscape.ParticleSystems.TailInfo.Missile.particlesPerSecond, false, (TailType)MissileEscape.ParticleSystems.TailInfo.Missile.type
+			draw2D, gamePlayArea, tailSmoke, MissileEscape.ParticleSystems.TailInfo.Missile.particlesPerSecond, false, MissileEscape.ParticleSystems.TailInfo.Missile.type
 			)
 		{
 			this.number = number;
 
 			// The seed depends on elapsed time and the missile number, so missiles created in the
 			// same frame still differ.
-			int rr = Utils.TotalMilliseconds(gameTime, MissileEscape.FixedTimeStep) * 1000 * (number + 1);
-
-			rand = new System.Random(rr);
+			rand = new System.Random(Utils.TotalMilliseconds(gameTime, MissileEscape.FixedTimeStep) * 1000 * (number + 1));
 		}
 
 		public override void Reset(int levelNum, int difficulty)
@@ -38,7 +36,7 @@ namespace Missile_Escape___x86
 			base.Reset(levelNum, difficulty);
 
 
-			InitializeDirectionAfterReset(new Vector2((float)rand.Next(-1000, 1000), (float)rand.Next(-1000, 1000)));
+			InitializeDirectionAfterReset(new Vector2(rand.Next(-1000, 1000), rand.Next(-1000, 1000)));
 			// From level 2 on, each missile gets its own speed and turning rate.
 			if (levelNum >= 2)
 			{
@@ -48,7 +46,7 @@ namespace Missile_Escape___x86
 
 		void RandomizeAttributes()
 		{
-				randomRatio = (float)(rand.Next(0, 1000) / 1000f);
+			randomRatio = rand.Next(0, 1000) / 1000f;
 
 			// A high randomRatio gives a fast missile (up to 5 times the base speed) that turns
 			// slowly; a low one gives the opposite.
@@ -68,7 +66,6 @@ namespace Missile_Escape___x86
 				return;
 			}
 
-			Vector2 PlanePosition = p.Position;
 			float distance = Vector2.Distance(Position, p.Position);
 
 			float anticipationRatio;
@@ -79,7 +76,7 @@ namespace Missile_Escape___x86
 			else
 				anticipationRatio = 20 - distance;
 
-			Vector2 targetPosition = PlanePosition + (p.VeloTimeSpeed * anticipationRatio);
+			Vector2 targetPosition = p.Position + (p.VeloTimeSpeed * anticipationRatio);
 
 
 			SteerToWantedPosition(targetPosition);

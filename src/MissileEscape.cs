@@ -224,7 +224,7 @@ namespace Missile_Escape___x86
 				}
 				
 				public static TailInfo Plane = new TailInfo( 300.0f, "smoke-tail",																								// type
-				                                                       		   new Color(Color.Gold, (int)(255)),	// colorStart
+				                                                       		   new Color(Color.Gold, 255),	// colorStart
 				                                                       		   Color.Red, // color end
 				                                                       		   11.0f,	// size
 				                                                       		   0.0f,		// velocity
@@ -281,7 +281,7 @@ namespace Missile_Escape___x86
 			// Camera sits 160 units straight above the origin looking down, so the scene is seen
 			// from the top.
 			cameraForWater.LookAt(new Vector3(0, 160, 0), Vector3.Zero);
-			float aspect = (float)graphics.PreferredBackBufferWidth / (float)graphics.PreferredBackBufferHeight;
+			float aspect = (float)graphics.PreferredBackBufferWidth / graphics.PreferredBackBufferHeight;
 			cameraForWater.SetLens(MathHelper.ToRadians(30.0f), aspect, 0.1f, 1000.0f);
 			cameraForWater.BuildView();
 			

@@ -77,7 +77,7 @@ namespace Missile_Escape___x86
 				missiles[i].Reset(this.nbMissiles, this.state.difficulty);
 				// Only the first nbMissiles slots are live; the rest stay allocated but dead so
 				// they can be revived later without new allocations.
-				missiles[i].Dead = (i < this.nbMissiles) ? false : true;
+				missiles[i].Dead = i >= this.nbMissiles;
 			}
 		}
 
@@ -125,8 +125,7 @@ namespace Missile_Escape___x86
 			// bogus plane display before menus
 			SetPlaneTex(0);
 			// demo planes on menu screens
-			int i;
-			for (i = 0; i < demoPlanesCount; i++)
+			for (int i = 0; i < demoPlanesCount; i++)
 			{
 				// Demo plane i uses plane texture 1, 3 or 5, so Plane.Textures needs at least 6
 				// entries.

@@ -45,7 +45,7 @@ namespace Missile_Escape___x86
 			: base(
 			texName, PlaneSpeedMax, PlaneTurnSpeed,
 			new Vector2(gamePlayArea.StartPoint.X + 150f, gamePlayArea.size.Y/2f ),
-			draw2D, gamePlayArea, tailSmoke, MissileEscape.ParticleSystems.TailInfo.Plane.particlesPerSecond, true, (TailType)MissileEscape.ParticleSystems.TailInfo.Plane.type
+			draw2D, gamePlayArea, tailSmoke, MissileEscape.ParticleSystems.TailInfo.Plane.particlesPerSecond, true, MissileEscape.ParticleSystems.TailInfo.Plane.type
 			)
 		{
 		}

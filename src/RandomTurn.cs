@@ -32,14 +32,14 @@ namespace Missile_Escape___x86
 
 		public void Reset()
 		{
-			sens = rand.Next(2) % 2 == 0;
+			sens = rand.Next(2) == 0;
 
 			startFrame = MaximinusGame.CurrentFrame;
 			
 			// Each turn lasts 50 to 149 frames.
 			endFrame = startFrame + minFrames + rand.Next(maxFrames - minFrames);
 
-			maxTurn = (rand.Next(1000) % 1000) / 1000f;
+			maxTurn = rand.Next(1000) / 1000f;
 		}
 
 		public float CurrentTurnInfo
@@ -63,7 +63,7 @@ namespace Missile_Escape___x86
 		{
 			get
 			{
-				return (float) (MaximinusGame.CurrentFrame - startFrame) / (float) (endFrame - startFrame);
+				return (float) (MaximinusGame.CurrentFrame - startFrame) / (endFrame - startFrame);
 			}
 		}
 	}

@@ -201,7 +201,7 @@ namespace Missile_Escape___x86
 				SteeringValues newSteering;
 				if (steering == (int)Settings.SteeringValues.Radial) {
 					newSteering = UserData.Settings.SteeringValues.Radial;
-				} else if (steering == (uint)Settings.SteeringValues.LeftRight) {
+				} else if (steering == (int)Settings.SteeringValues.LeftRight) {
 					newSteering = UserData.Settings.SteeringValues.LeftRight;
 				} else {
 					throw new Exception("steering unsupported : " + steering);

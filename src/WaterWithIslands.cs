@@ -110,8 +110,8 @@ namespace Missile_Escape___x86
                 float startZ = -sizeZ / 2.0f;
                 // Divides by count minus one so the last vertex lands exactly on the far edge: 440
                 // / 127 is about 3.46 units between columns.
-                float offsetX = sizeX / (float)(vertexCountX - 1);
-                float offsetZ = sizeZ / (float)(vertexCountZ - 1);
+                float offsetX = sizeX / (vertexCountX - 1);
+                float offsetZ = sizeZ / (vertexCountZ - 1);
 
                 for (int x = 0; x < vertexCountX; x++)
                 {
@@ -122,8 +122,8 @@ namespace Missile_Escape___x86
                         // step below.
                         int i = x * vertexCountZ + z;
 
-                        float posX = (float)x * offsetX + startX;
-                        float posZ = (float)z * offsetZ + startZ;
+                        float posX = x * offsetX + startX;
+                        float posZ = z * offsetZ + startZ;
 
                         // the higher the bluer.
                         int pixelData = heightData[x * vertexCountZ + z];
@@ -141,7 +141,7 @@ namespace Missile_Escape___x86
                         localVertexData[i] = new SimpleTerrainVertex(
                             new Vector3(posX, posY, posZ),
                             Vector3.Zero,
-                            tileFactor * (float)x, tileFactor * (float)z);
+                            tileFactor * x, tileFactor * z);
                     }
                 }
 

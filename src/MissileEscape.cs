@@ -406,7 +406,7 @@ namespace Missile_Escape___x86
             }
 		}
 		
-		// loads assets for the jame	
+		// loads assets for the game	
 		protected override void LoadContent() {
 		        
 			callbacks = new CallBacks();	

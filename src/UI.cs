@@ -152,7 +152,7 @@ namespace Missile_Escape___x86
 				// After a fail the prompt sits in the overlay under the level label; after a clear
 				// it goes under the centred CLEAR text.
 				draw2D.DrawStringWithSelectEffect(strPressA, !levelSucces ? new Vector2(gameInfoOverlay.Center.X - strPressASize.X/2 - 20, gameInfoOverlay.Top + 120 + strClearSize.Y) : new Vector2(draw2D.ScreenSize.X*0.45f, draw2D.ScreenSize.Y*0.6f), new Color(Color.Black, 128), Color.White, 1f, ratio);
-				draw2D.SpriteBatch.Draw(textures.buttonA, !levelSucces ? new Vector2(gameInfoOverlay.Center.X + 60, gameInfoOverlay.Top + 120 + strClearSize.Y + strPressASize.Y/2 - 0) : new Vector2(draw2D.ScreenSize.X*0.56f, draw2D.ScreenSize.Y*0.6f + strPressASize.Y/2), null, Color.White, 0f, ButtonAOrigin, 1f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
+				draw2D.SpriteBatch.Draw(textures.buttonA, !levelSucces ? new Vector2(gameInfoOverlay.Center.X + 60, gameInfoOverlay.Top + 120 + strClearSize.Y + strPressASize.Y/2) : new Vector2(draw2D.ScreenSize.X*0.56f, draw2D.ScreenSize.Y*0.6f + strPressASize.Y/2), null, Color.White, 0f, ButtonAOrigin, 1f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
 				break;
 			}
 		}

@@ -557,10 +557,8 @@ namespace Missile_Escape___x86
 
 			velocity = Vector2.Normalize(velocity + this.wantedDirection * turnSpeed);
 
-			// The angle comes out in degrees, folded into the ±180 range by steps of 360.
+			// The angle comes out in degrees, already folded into the ±180 range.
 			turnRatio = (float) MyMath.AngleDegBetweenVectors(oldVelocity, velocity);
-			while (turnRatio >  180) { turnRatio -= 360; }
-			while (turnRatio < -180) { turnRatio += 360; }
 		}
 
 		protected void SteerToWantedPosition(Vector2 wantedPosition)
